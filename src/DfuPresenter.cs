@@ -580,7 +580,7 @@ namespace TALVALIO
         private void Set_app_language(string lang)
         {
             if (lang == "en")
-                Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo("en-EN");
+                Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo("en-GB");
             if (lang == "pl")
                 Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo("pl-PL");
             if (lang == "de")

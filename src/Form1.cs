@@ -72,7 +72,7 @@ namespace TALVALIO
 
         public void Show_device_info(string message, bool visible)
         {
-            if (this.deviceInfoLabel.InvokeRequired)
+            if (this.InvokeRequired)
             {
                 SetInfoCallback d = new SetInfoCallback(Show_device_info);
                 this.Invoke(d, new object[] { message, visible });
@@ -90,7 +90,7 @@ namespace TALVALIO
 
         public void Show_firmware_info(string message, bool visible, bool alert)
         {
-            if (this.firmwareInfoLabel.InvokeRequired)
+            if (this.InvokeRequired)
             {
                 SetInfo2Callback d = new SetInfo2Callback(Show_firmware_info);
                 this.Invoke(d, new object[] { message, visible, alert });
@@ -117,9 +117,9 @@ namespace TALVALIO
 
         public void Set_update_button_enabled(bool enabled, string bLabel)
         {
-            // It tests a different control from the ones it changes. This works because all of
-            // them were created on the form's thread.
-            if (this.firmwareInfoLabel.InvokeRequired)
+            // It tests the form, not the controls it changes: the form's handle always exists on
+            // the UI thread, while a hidden control may have none yet.
+            if (this.InvokeRequired)
             {
                 SetButtonConfigCallback d = new SetButtonConfigCallback(Set_update_button_enabled);
                 this.Invoke(d, new object[] { enabled, bLabel });
@@ -225,7 +225,7 @@ namespace TALVALIO
         /// </summary>
         private void Set_app_language(string lang)
         {
-            if (lang == "en") Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-EN");
+            if (lang == "en") Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-GB");
             if (lang == "pl") Thread.CurrentThread.CurrentUICulture = new CultureInfo("pl-PL");
             if (lang == "de") Thread.CurrentThread.CurrentUICulture = new CultureInfo("de-DE");
 

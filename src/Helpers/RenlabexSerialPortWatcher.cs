@@ -113,7 +113,7 @@ namespace TALVALIO.Helpers
 
         private void Set_app_language(string lang)
         {
-            if (lang == "en") { Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo("en-EN"); }
+            if (lang == "en") { Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo("en-GB"); }
             if (lang == "pl") { Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo("pl-PL"); }
             if (lang == "de") { Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo("de-DE"); }
         }
@@ -303,7 +303,7 @@ namespace TALVALIO.Helpers
 
         public void SetLang(string lang)
         {
-            if (lang == "en") { Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo("en-EN"); }
+            if (lang == "en") { Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo("en-GB"); }
             if (lang == "pl") { Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo("pl-PL"); }
             if (lang == "de") { Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo("de-DE"); }
         }
