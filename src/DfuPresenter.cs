@@ -176,9 +176,10 @@ namespace TALVALIO
                             if (RenlabexFileManager.CheckFileCompatibility(firmwareFilePath, choosenManufacturerId, choosenDeviceType))
                             {
                                 fileIsLoaded = true;
+                                deviceTypeOfLoadedFile = choosenDeviceType;
                                 view.Show_firmware_info(
                                 Messages.File_loaded + " " +
-                                    firmwareFilePath.Substring(firmwareFilePath.LastIndexOf('\\')),
+                                    firmwareFilePath.Substring(firmwareFilePath.LastIndexOf(Path.DirectorySeparatorChar)),
                                 true,
                                 false);
                                 firmwareLabelMessageId = FILE_LOADED;
@@ -487,7 +488,7 @@ namespace TALVALIO
 
                 case FILE_LOADED:
                     view.Show_firmware_info(Messages.File_loaded + " " +
-                                    firmwareFilePath.Substring(firmwareFilePath.LastIndexOf('\\')),
+                                    firmwareFilePath.Substring(firmwareFilePath.LastIndexOf(Path.DirectorySeparatorChar)),
                                     true,
                                     false);
                     break;
@@ -589,6 +590,9 @@ namespace TALVALIO
 
         private void Timer_Elapsed(Object sender, ElapsedEventArgs e)
         {
+            // A timer thread of its own: its messages follow the saved language, as in the
+            // search and receive threads.
+            Set_app_language(Read_app_language());
             timeoutTimer.Stop();
             view.Print_message("Timeout time elapsed!!!\r\n");
             updateState = 0;

@@ -5,15 +5,16 @@ It opens a pseudo-terminal and bind-mounts its slave over the port path (default
 the sandbox's mount namespace, so that SerialPort.GetPortNames lists it; the mount is undone when
 it stops (SIGTERM or SIGINT). It speaks the frame that UniRenlabexManager builds and parses:
 0x1F 0x01 0x01, payload length (2 bytes, low first), payload, Modbus CRC16 of all before it (low
-byte first). Frames with a bad CRC get no answer. To "&5001=0" it answers its configuration.
-It prints "ready" once the port is in place.
+byte first). Frames with a bad CRC get no answer. To "&5001=0" it answers its configuration; it
+answers the update commands as DfuPresenter expects them, and its next configuration reports the
+version it was flashed with. It prints "ready" once the port is in place, then "> " and each
+request it takes, so a test can see what it was sent.
 """
 import argparse
 import os
 import signal
 import subprocess
 import sys
-import threading
 import time
 import tty
 
@@ -57,15 +58,37 @@ class Device:
     def __init__(self, args):
         self.type, self.name, self.maker = args.type, args.name, args.maker
         self.version, self.mode = args.version, args.mode
+        self.stop_after, self.records = args.stop_after, 0
 
     def config(self):
         return "&0001=1&0002=%s&0003=%s&0004=%s&000A=%s&000B=%s" % (
             self.type, self.name, self.version, self.maker, self.mode)
 
+    def unplugged(self):
+        return 0 < self.stop_after <= self.records
+
     def answer(self, message):
         """The answer payload for one request, or None."""
         if message == "&5001=0":
             return self.config()
+        fields = dict(part.split("=", 1) for part in message.split("&") if "=" in part)
+        command = fields.get("6001")
+        if command == "0":                              # to bootloader
+            return "&9901=0"
+        if command == "1":                              # capture
+            self.mode = "1"
+            return "&9901=0"
+        if command == "4":                              # erase
+            self.records = 0
+            return "&0004=4"
+        if command == "3" and "6002" in fields and "6003" in fields:   # write one record
+            self.records += 1
+            return None if self.unplugged() else "&0004=3"
+        if command == "5" and "6005" in fields:        # success: back to run mode
+            swapped = int(fields["6005"])              # the version, bytes swapped, in decimal
+            self.version = "%02X%02X" % (swapped & 0xFF, swapped >> 8)
+            self.mode = "3"
+            return "&0004=5"
         return None
 
 
@@ -77,6 +100,8 @@ def main():
     parser.add_argument("--maker", default="01", help="maker, 2 hex digits (01 RENLABEX System)")
     parser.add_argument("--version", default="0102", help="major and minor, 2 hex digits each")
     parser.add_argument("--mode", default="3", help="run mode, 1 hex digit (3 normal)")
+    parser.add_argument("--stop-after", type=int, default=0,
+                        help="stop, as if unplugged, on taking this many records (0: never)")
     args = parser.parse_args()
     device = Device(args)
 
@@ -86,14 +111,12 @@ def main():
     if created:
         open(args.port, "a").close()
     subprocess.run(["mount", "--bind", os.ttyname(slave), args.port], check=True)
-    lock = threading.Lock()
 
     def stop(*_):
-        with lock:
-            subprocess.run(["umount", args.port])
-            if created:
-                os.remove(args.port)
-            os._exit(0)
+        subprocess.run(["umount", "--lazy", args.port])
+        if created:
+            os.remove(args.port)
+        os._exit(0)
 
     signal.signal(signal.SIGTERM, stop)
     signal.signal(signal.SIGINT, stop)
@@ -103,13 +126,15 @@ def main():
     while True:
         buffer += os.read(master, 4096)
         for message in frames(buffer):
+            print(">", message, flush=True)
             reply = device.answer(message)
+            if device.unplugged():
+                stop()
             if reply is not None:
                 # A device answers after a few tens of milliseconds; the program discards its
                 # input right after it sends.
                 time.sleep(0.03)
-                with lock:
-                    os.write(master, frame(reply.encode("ascii")))
+                os.write(master, frame(reply.encode("ascii")))
 
 
 if __name__ == "__main__":

@@ -1,7 +1,6 @@
 using System;
 using System.Reflection;
 using System.Windows.Forms;
-using SerialEvents;
 using TALVALIO.Entity;
 using TALVALIO.Helpers;
 using Xunit;
@@ -28,10 +27,9 @@ namespace TALVALIO.Tests
         public void A_device_leaving_or_arriving_starts_a_new_search()
         {
             Device device = new Device();
-            RecordingView view = new RecordingView();
-            using (new SerialEventPump(() => new[] { view.Presenter }))
+            using (Session s = new Session())
             {
-                PumpUntil(() => view.Log.Contains("Searching done"));
+                RecordingView view = s.View;
                 Assert.Single(view.Devices);
                 DeviceMonitor monitor = Field<DeviceMonitor>(Field<SerialPortManager>(view.Presenter, "deviceManager"), "deviceMonitor");
 

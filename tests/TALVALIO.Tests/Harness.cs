@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
+using SerialEvents;
 using Xunit;
 
 // One /dev/ttyS0 and one stand-in device: the tests run one at a time.
@@ -15,14 +16,25 @@ namespace TALVALIO.Tests
 {
     static class Harness
     {
-        public static readonly string Stubs = FindStubs();
+        public static readonly string Root = FindRoot();
 
-        static string FindStubs()
+        static string FindRoot()
         {
             string dir = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(dir, "stubs", "device.py")))
                 dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
-            return Path.Combine(dir, "stubs");
+            return dir;
+        }
+
+        /// <summary>A copy of the test firmware (Stark, maker 01, v1.3) in a folder of its own.</summary>
+        public static string Firmware(Func<string, string> edit = null)
+        {
+            string text = File.ReadAllText(Path.Combine(Root, "tests", "TALVALIO.Tests", "data", "stark-1.3.bin"));
+            string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string path = Path.Combine(dir, "stark-1.3.bin");
+            File.WriteAllText(path, edit == null ? text : edit(text));
+            return path;
         }
 
         public static T Field<T>(object owner, string name) =>
@@ -48,15 +60,28 @@ namespace TALVALIO.Tests
     sealed class Device : IDisposable
     {
         private readonly Process process;
+        private readonly List<string> requests = new List<string>();
 
         public Device(string args = "")
         {
-            process = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(Harness.Stubs, "device.py") + "\" " + args)
+            process = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(Harness.Root, "stubs", "device.py") + "\" " + args)
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
             });
             Assert.Equal("ready", process.StandardOutput.ReadLine());
+            new Thread(() =>
+            {
+                string line;
+                while ((line = process.StandardOutput.ReadLine()) != null)
+                    lock (requests) requests.Add(line.Substring(2));
+            }) { IsBackground = true }.Start();
+        }
+
+        /// <summary>The update commands it was sent, in order.</summary>
+        public List<string> Commands
+        {
+            get { lock (requests) return requests.FindAll(r => r.StartsWith("&6001=")); }
         }
 
         /// <summary>Stops it as a device is unplugged: the port path is gone with it.</summary>
@@ -67,6 +92,26 @@ namespace TALVALIO.Tests
             Process.Start("kill", "-TERM " + process.Id).WaitForExit();
             process.WaitForExit();
         }
+    }
+
+    /// <summary>
+    /// A presenter over a RecordingView, with SerialEvents pumping over it, once its first search
+    /// is done and, with a device listed, its first firmware check has answered.
+    /// </summary>
+    sealed class Session : IDisposable
+    {
+        public readonly RecordingView View = new RecordingView();
+        private readonly SerialEventPump pump;
+
+        public Session()
+        {
+            pump = new SerialEventPump(() => new[] { View.Presenter });
+            Harness.PumpUntil(() => View.Log.Contains("Searching done") && (View.Devices.Count == 0 || View.FirmwareInfo != ""));
+        }
+
+        public DfuPresenter Presenter => View.Presenter;
+
+        public void Dispose() => pump.Dispose();
     }
 
     /// <summary>
@@ -84,6 +129,7 @@ namespace TALVALIO.Tests
         public string FileToOpen = "";
         public volatile string DeviceInfo = "";
         public volatile string FirmwareInfo = "";
+        private readonly List<string> firmwareShown = new List<string>();
         public volatile bool ButtonEnabled;
         public volatile string ButtonLabel = "";
 
@@ -97,7 +143,14 @@ namespace TALVALIO.Tests
 
         public void Print_message(string msg) { lock (gate) log.Append(msg); }
         public void Show_device_info(string message, bool visible) { DeviceInfo = message; }
-        public void Show_firmware_info(string message, bool visible, bool alert) { FirmwareInfo = message; }
+        public void Show_firmware_info(string message, bool visible, bool alert)
+        {
+            lock (gate) firmwareShown.Add(message);
+            FirmwareInfo = message;
+        }
+
+        /// <summary>Every firmware label shown so far, in order.</summary>
+        public List<string> FirmwareShown { get { lock (gate) return new List<string>(firmwareShown); } }
         public void Show_device_picture(int device) { }
         public string Get_firmware_file_from_dialog() => FileToOpen;
 
