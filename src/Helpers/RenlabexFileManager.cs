@@ -9,14 +9,14 @@ namespace TALVALIO.Helpers
         {
             string directoryPath = "";
 
-            DirectoryInfo df = new DirectoryInfo(@"firmware\");
+            DirectoryInfo df = new DirectoryInfo("firmware" + Path.DirectorySeparatorChar);
 
             if (!df.Exists)
             {
                 try
                 {
                     df.Create();
-                    directoryPath = @"firmware\";
+                    directoryPath = "firmware" + Path.DirectorySeparatorChar;
                 }
                 catch (Exception)
                 {
@@ -24,7 +24,7 @@ namespace TALVALIO.Helpers
             }
             else
             {
-                directoryPath = @"firmware\";
+                directoryPath = "firmware" + Path.DirectorySeparatorChar;
             }
 
             return directoryPath;

@@ -29,7 +29,7 @@ namespace TALVALIO.Tests
         /// <summary>A copy of the test firmware (Stark, maker 01, v1.3) in a folder of its own.</summary>
         public static string Firmware(Func<string, string> edit = null)
         {
-            string text = File.ReadAllText(Path.Combine(Root, "tests", "TALVALIO.Tests", "data", "stark-1.3.bin"));
+            string text = File.ReadAllText(Path.Combine(Root, "stubs", "www", "firmware", "LR2WS", "stark-1.3.bin"));
             string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             string path = Path.Combine(dir, "stark-1.3.bin");
