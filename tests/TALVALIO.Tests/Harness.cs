@@ -40,6 +40,11 @@ namespace TALVALIO.Tests
         public static T Field<T>(object owner, string name) =>
             (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
 
+        /// <summary>Clicks a control as the user does, hidden ones too.</summary>
+        public static void Click(Control control) =>
+            typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(control, new object[] { EventArgs.Empty });
+
         /// <summary>Turns the message loop until done, as the program's own loop would.</summary>
         public static void PumpUntil(Func<bool> done, int seconds = 20)
         {

@@ -1,6 +1,4 @@
-using System;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using SerialEvents;
 using TALVALIO.Properties;
@@ -11,10 +9,6 @@ namespace TALVALIO.Tests
 {
     public class LanguageTests
     {
-        static void Click(Form1 form, string button) =>
-            typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(Field<Button>(form, button), new object[] { EventArgs.Empty });
-
         [Fact]
         public void The_flags_relabel_the_window_and_the_device_list_and_save_the_choice()
         {
@@ -28,7 +22,7 @@ namespace TALVALIO.Tests
                 PumpUntil(() => firmwareInfo.Text == "New firmware version found v1.3");
                 try
                 {
-                    Click(form, "de_bt");
+                    Click(Field<Button>(form, "de_bt"));
                     Assert.Equal("Aktualisierung aus Datei", Field<CheckBox>(form, "fileUpdateCheck").Text);
                     Assert.Equal("Firmware aktualisieren", Field<Button>(form, "updateButton").Text);
                     Assert.Equal("Wählen Sie das zu aktualisierende Gerät", Field<Label>(form, "deviceInfoLabel").Text);
@@ -39,7 +33,7 @@ namespace TALVALIO.Tests
                     Settings.Default.Reload();
                     Assert.Equal("de", Settings.Default.Language);
 
-                    Click(form, "pl_bt");
+                    Click(Field<Button>(form, "pl_bt"));
                     Assert.Equal("Aktualizacja z pliku", Field<CheckBox>(form, "fileUpdateCheck").Text);
                     Assert.Equal("Aktualizuj firmware", Field<Button>(form, "updateButton").Text);
                     Assert.Equal("Wybierz urządzenie do aktualizacji", Field<Label>(form, "deviceInfoLabel").Text);

@@ -1,6 +1,4 @@
-using System;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using SerialEvents;
 using Xunit;
@@ -35,9 +33,7 @@ namespace TALVALIO.Tests
                 // this one, or the next search's marshalling re-enters itself without end.
                 Assert.False(deviceInfo.InvokeRequired);
 
-                Button test = Field<Button>(form, "testButton");
-                typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance)
-                    .Invoke(test, new object[] { EventArgs.Empty });
+                Click(Field<Button>(form, "testButton"));
                 PumpUntil(() => Count(log.Text, "Searching done") == 2);
                 Assert.Equal(new object[] { Stark }, devices.Items.Cast<object>());
                 Assert.Equal(0, devices.SelectedIndex);
