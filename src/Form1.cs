@@ -55,7 +55,7 @@ namespace TALVALIO
         /// </summary>
         public void Print_message(string msg)
         {
-            if (this.testBox.InvokeRequired)
+            if (this.InvokeRequired)
             {
                 SetTextCallback d = new SetTextCallback(Print_message);
                 this.Invoke(d, new object[] { msg });
