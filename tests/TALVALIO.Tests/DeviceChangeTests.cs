@@ -26,7 +26,7 @@ namespace TALVALIO.Tests
         [Fact]
         public void A_device_leaving_or_arriving_starts_a_new_search()
         {
-            Device device = new Device();
+            using (Device device = new Device())
             using (Session s = new Session())
             {
                 RecordingView view = s.View;
