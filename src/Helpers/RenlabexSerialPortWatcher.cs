@@ -85,7 +85,6 @@ namespace TALVALIO.Helpers
                     {
                         if (strOut.Length > 0)
                         {
-                            strOut = strOut.Substring(0, strOut.IndexOf("\0"));
                             DataReceived(strOut);
                         }
                     }

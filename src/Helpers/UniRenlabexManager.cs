@@ -152,6 +152,14 @@ namespace TALVALIO.Helpers
                         rxByteBuffer[4] = data[index];
                         index++;
                         rxState = 5;
+                        if (rxDataSize == 0)
+                        {
+                            rxState = 6;        // no payload: its CRC follows
+                        }
+                        else if (rxDataSize > rxByteBuffer.Length - 5)
+                        {
+                            rxState = 0;        // longer than the buffers hold: not a frame
+                        }
 
                         rxBuffer = new byte[1000];
                         rxBufferIndex = 0;
@@ -181,7 +189,7 @@ namespace TALVALIO.Helpers
                         {
                             if (Calculate_modbus_crc_v2(rxByteBuffer, rxDataSize + 5) == rxDataCrc)
                             {
-                                strOut = System.Text.Encoding.GetEncoding(65000).GetString(rxBuffer);
+                                strOut = System.Text.Encoding.GetEncoding(65001).GetString(rxBuffer, 0, rxDataSize);
                             }
 
                             rxState = 0;

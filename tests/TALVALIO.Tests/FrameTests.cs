@@ -10,7 +10,7 @@ namespace TALVALIO.Tests
     {
         const string Config = "&0001=1&0002=01&0003=STARK&0004=0102&000A=01&000B=3";
 
-        static string Parse(byte[] data) => UniRenlabexManager.ParseTR(data).TrimEnd('\0');
+        static string Parse(byte[] data) => UniRenlabexManager.ParseTR(data);
 
         [Fact]
         public void A_frame_survives_a_round_trip_and_a_split_read()
@@ -30,6 +30,15 @@ namespace TALVALIO.Tests
             bad[bad.Length - 1] ^= 0xFF;
             Assert.Equal("", Parse(bad));
             Assert.Equal("&5001=0", Parse(UniRenlabexManager.SetDataInBuffer("&5001=0")));
+        }
+
+        [Fact]
+        public void A_frame_of_no_payload_or_longer_than_the_buffer_leaves_the_next_one_readable()
+        {
+            byte[] next = UniRenlabexManager.SetDataInBuffer("&5001=0");
+            Assert.Equal("", Parse(UniRenlabexManager.SetDataInBuffer("")));
+            Assert.Equal("&5001=0", Parse(next));
+            Assert.Equal("&5001=0", Parse(new byte[] { 0x1F, 1, 1, 0xFF, 0xFF }.Concat(next).ToArray()));
         }
 
         [Theory]
