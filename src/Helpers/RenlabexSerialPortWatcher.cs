@@ -130,7 +130,7 @@ namespace TALVALIO.Helpers
             bool searchingPorts = true;
             SearchStarted();
 
-            while (searchingPorts)
+            while (searchingPorts && (worker == null || !worker.CancellationPending))
             {
                 switch (smDiscover)
                 {
@@ -217,6 +217,7 @@ namespace TALVALIO.Helpers
                 }
                 
                 worker = new BackgroundWorker();
+                worker.WorkerSupportsCancellation = true;
                 worker.DoWork += Worker_DoWork;
                 worker.RunWorkerAsync(queryData);
             }else
@@ -251,7 +252,10 @@ namespace TALVALIO.Helpers
         }
         public void StopSearchingDevices()
         {
-            worker.CancelAsync();
+            if (worker != null)
+            {
+                worker.CancelAsync();
+            }
             SearchStopped();
         }
 

@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Windows.Forms;
 using SerialEvents;
+using TALVALIO.Entity;
 using Xunit;
 using static TALVALIO.Tests.Harness;
 
@@ -37,6 +38,16 @@ namespace TALVALIO.Tests
                 PumpUntil(() => Count(log.Text, "Searching done") == 2);
                 Assert.Equal(new object[] { Stark }, devices.Items.Cast<object>());
                 Assert.Equal(0, devices.SelectedIndex);
+            }
+        }
+
+        [Fact]
+        public void Stopping_the_search_after_it_has_ended_reports_it_stopped()
+        {
+            using (Session s = new Session())
+            {
+                Field<SerialPortManager>(s.Presenter, "deviceManager").Connect_with_device("/dev/ttyS0");
+                Assert.Equal(2, Count(s.View.Log, "Searching done"));
             }
         }
     }
