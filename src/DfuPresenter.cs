@@ -42,7 +42,7 @@ namespace TALVALIO
         private StreamReader fileReader;
 
         // Application variables
-        private List<RenlabexSerialPortDevice> availableDevices;
+        private List<RenlabexSerialPortDevice> availableDevices = new List<RenlabexSerialPortDevice>();
         private string firmwareFilePath = "";
         private string firmwareFileMainDirectory = "";
         private bool localFileFirmware;
@@ -364,7 +364,7 @@ namespace TALVALIO
 
         public void On_search_device_success(List<RenlabexSerialPortDevice> devices)
         {
-            availableDevices = devices;
+            availableDevices = new List<RenlabexSerialPortDevice>(devices);
 
             List<string> deviceList = new List<string>();
             foreach(RenlabexSerialPortDevice dev in devices)

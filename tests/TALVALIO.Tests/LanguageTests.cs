@@ -17,6 +17,8 @@ namespace TALVALIO.Tests
             using (new SerialEventPump(() => new[] { form }))
             {
                 form.Show();
+                // A flag pressed before the first search has ended.
+                Click(Field<Button>(form, "en_bt"));
                 Label firmwareInfo = Field<Label>(form, "firmwareInfoLabel");
                 ComboBox devices = Field<ComboBox>(form, "deviceChooser");
                 PumpUntil(() => firmwareInfo.Text == "New firmware version found v1.3");
@@ -33,12 +35,15 @@ namespace TALVALIO.Tests
                     Settings.Default.Reload();
                     Assert.Equal("de", Settings.Default.Language);
 
+                    // A flag pressed while a new search runs keeps the last list.
+                    Click(Field<Button>(form, "testButton"));
                     Click(Field<Button>(form, "pl_bt"));
                     Assert.Equal("Aktualizacja z pliku", Field<CheckBox>(form, "fileUpdateCheck").Text);
                     Assert.Equal("Aktualizuj firmware", Field<Button>(form, "updateButton").Text);
                     Assert.Equal("Wybierz urządzenie do aktualizacji", Field<Label>(form, "deviceInfoLabel").Text);
                     Assert.Equal("Wykryto nową wersję oprogramowania dla tego urządzenia v1.3", firmwareInfo.Text);
                     Assert.Equal(0, devices.SelectedIndex);
+                    PumpUntil(() => Count(Field<TextBox>(form, "testBox").Text, "Searching done") == 2);
                 }
                 finally
                 {
