@@ -343,6 +343,8 @@ namespace TALVALIO
                     default:
                         break;
                 }
+                if (updateState > 0 && !timeoutTimer.Enabled)
+                    timeoutTimer.Start();       // not the awaited answer: the timeout still runs
             }
         }
 

@@ -59,6 +59,7 @@ class Device:
         self.type, self.name, self.maker = args.type, args.name, args.maker
         self.version, self.mode = args.version, args.mode
         self.stop_after, self.records = args.stop_after, 0
+        self.refuse = args.refuse
 
     def config(self):
         return "&0001=1&0002=%s&0003=%s&0004=%s&000A=%s&000B=%s" % (
@@ -73,6 +74,8 @@ class Device:
             return self.config()
         fields = dict(part.split("=", 1) for part in message.split("&") if "=" in part)
         command = fields.get("6001")
+        if command == self.refuse:                      # a refused step: not acknowledged
+            return "&9901=1"
         if command == "0":                              # to bootloader
             return "&9901=0"
         if command == "1":                              # capture
@@ -102,6 +105,7 @@ def main():
     parser.add_argument("--mode", default="3", help="run mode, 1 hex digit (3 normal)")
     parser.add_argument("--stop-after", type=int, default=0,
                         help="stop, as if unplugged, on taking this many records (0: never)")
+    parser.add_argument("--refuse", help="update command (its 6001 value) to refuse")
     args = parser.parse_args()
     device = Device(args)
 

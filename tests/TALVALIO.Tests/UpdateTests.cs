@@ -98,6 +98,20 @@ namespace TALVALIO.Tests
         }
 
         [Fact]
+        public void A_device_that_refuses_a_step_ends_in_update_failed_and_a_new_search()
+        {
+            using (Device device = new Device("--refuse 0"))
+            using (Session s = new Session())
+            {
+                Flash(s, Firmware());
+
+                Assert.Equal(new[] { "&6001=0" }, device.Commands);
+                Assert.Equal("Update failed", s.View.FirmwareInfo);
+                Assert.True(s.View.ButtonEnabled);
+            }
+        }
+
+        [Fact]
         public void A_record_with_a_bad_crc_is_not_sent_and_the_update_stops()
         {
             string file = Firmware(text => text.Replace(" F945", " F946"));
