@@ -596,6 +596,7 @@ namespace TALVALIO
             // search and receive threads.
             Set_app_language(Read_app_language());
             timeoutTimer.Stop();
+            fileReader.Close();
             view.Print_message("Timeout time elapsed!!!\r\n");
             updateState = 0;
             view.Show_firmware_info(Messages.Update_error, true, true);
@@ -650,6 +651,7 @@ namespace TALVALIO
             }
             else
             {
+                fileReader.Close();
                 view.Show_firmware_info(Messages.Internal_application_error + " ERR:0001", true, true);
                 firmwareLabelMessageId = INTERNAL_APPLICATION_ERROR;
                 internalErrorId = " ERR:0001";

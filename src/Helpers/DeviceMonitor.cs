@@ -58,6 +58,7 @@ namespace TALVALIO.Helpers
             // Reading Handle creates the window if needed. Flag 0 equals
             // DEVICE_NOTIFY_WINDOW_HANDLE, so notices arrive as window messages.
             RegisterDeviceNotification(Handle, devIntPtr, 0);
+            Marshal.FreeHGlobal(devIntPtr);     // the filter is read during the call only
         }
 
         protected override void WndProc(ref Message m)

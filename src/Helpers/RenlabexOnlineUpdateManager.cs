@@ -51,6 +51,9 @@ namespace TALVALIO.Helpers
 
                     } while (count > 0);
 
+                    responseStream.Close();
+                    response.Close();
+
                     string[] records = strIn.Split('\n');
 
                     foreach(string record in records)
@@ -66,9 +69,6 @@ namespace TALVALIO.Helpers
                             break;
                         }
                     }
-
-                    responseStream.Close();
-                    response.Close();
                 });
             }
             catch (Exception)

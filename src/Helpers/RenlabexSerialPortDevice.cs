@@ -173,7 +173,7 @@ namespace TALVALIO.Helpers
             if (ofset >= 0)
             {
                 Config = Config.Remove(ofset + 6, 1);
-                Config = Config.Insert(ofset + 6, mode.ToString());
+                Config = Config.Insert(ofset + 6, mode.ToString("X"));
 
             }
         }

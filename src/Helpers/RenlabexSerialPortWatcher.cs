@@ -76,8 +76,8 @@ namespace TALVALIO.Helpers
                     {
                         if (strOut.Contains(responsePattern))
                         {
-                            RenlabexSerialPortDevice device = new RenlabexSerialPortDevice(strOut, availablePorts[portIndex - 1]);
-                            mDiscoveredDevices[availablePorts[portIndex - 1]] = device;
+                            RenlabexSerialPortDevice device = new RenlabexSerialPortDevice(strOut, serialPort.PortName);
+                            mDiscoveredDevices[serialPort.PortName] = device;
                             NewDeviceFound(device);
                         }
                     }

@@ -23,25 +23,25 @@ namespace TALVALIO.Helpers
         /// <param name="message">Przesyłana wiadomość</param>
         public static byte[] SetDataInBuffer(string message)
         {
-            byte[] byteBuffer = new byte[message.Length + 7];
+            Encoding gbk = Encoding.GetEncoding(65001);
+            byte[] mGBKEncoding = gbk.GetBytes(message);
+
+            byte[] byteBuffer = new byte[mGBKEncoding.Length + 7];
 
             byteBuffer[0] = 31;
             byteBuffer[1] = 1;
             byteBuffer[2] = 1;
-            byteBuffer[3] = (byte)message.Length;
-            byteBuffer[4] = (byte)(message.Length >> 8);
-
-            Encoding gbk = Encoding.GetEncoding(65001);
-            byte[] mGBKEncoding = gbk.GetBytes(message);
+            byteBuffer[3] = (byte)mGBKEncoding.Length;
+            byteBuffer[4] = (byte)(mGBKEncoding.Length >> 8);
 
             for (int xi = 0; xi < mGBKEncoding.Length; xi++)
             {
                 byteBuffer[xi + 5] = mGBKEncoding[xi];
             }
-            ushort crc = Calculate_modbus_crc_v2(byteBuffer, message.Length + 5);
+            ushort crc = Calculate_modbus_crc_v2(byteBuffer, mGBKEncoding.Length + 5);
 
-            byteBuffer[message.Length + 5] = (byte)(crc & 0xFF);
-            byteBuffer[message.Length + 6] = (byte)(crc >> 8);
+            byteBuffer[mGBKEncoding.Length + 5] = (byte)(crc & 0xFF);
+            byteBuffer[mGBKEncoding.Length + 6] = (byte)(crc >> 8);
 
             return byteBuffer;
         }
