@@ -55,10 +55,10 @@ namespace TALVALIO
         /// </summary>
         public void Print_message(string msg)
         {
-            if (this.InvokeRequired)
+            if (this.testBox.InvokeRequired)
             {
                 SetTextCallback d = new SetTextCallback(Print_message);
-                this.Invoke(d, new object[] { msg });
+                this.testBox.Invoke(d, new object[] { msg });
                 return;
             }
             try
@@ -72,10 +72,10 @@ namespace TALVALIO
 
         public void Show_device_info(string message, bool visible)
         {
-            if (this.InvokeRequired)
+            if (this.testBox.InvokeRequired)
             {
                 SetInfoCallback d = new SetInfoCallback(Show_device_info);
-                this.Invoke(d, new object[] { message, visible });
+                this.testBox.Invoke(d, new object[] { message, visible });
                 return;
             }
             try
@@ -90,10 +90,10 @@ namespace TALVALIO
 
         public void Show_firmware_info(string message, bool visible, bool alert)
         {
-            if (this.InvokeRequired)
+            if (this.testBox.InvokeRequired)
             {
                 SetInfo2Callback d = new SetInfo2Callback(Show_firmware_info);
-                this.Invoke(d, new object[] { message, visible, alert });
+                this.testBox.Invoke(d, new object[] { message, visible, alert });
                 return;
             }
             try
@@ -117,12 +117,13 @@ namespace TALVALIO
 
         public void Set_update_button_enabled(bool enabled, string bLabel)
         {
-            // It tests the form, not the controls it changes: the form's handle always exists on
-            // the UI thread, while a hidden control may have none yet.
-            if (this.InvokeRequired)
+            // It tests and invokes through the log box, not the controls it changes: a hidden
+            // control may have no handle yet, and under Mono the form itself reports no need to
+            // invoke until it is shown, while the log box has its handle from Load on.
+            if (this.testBox.InvokeRequired)
             {
                 SetButtonConfigCallback d = new SetButtonConfigCallback(Set_update_button_enabled);
-                this.Invoke(d, new object[] { enabled, bLabel });
+                this.testBox.Invoke(d, new object[] { enabled, bLabel });
                 return;
             }
             try
@@ -151,7 +152,7 @@ namespace TALVALIO
             if (this.devicePicture.InvokeRequired)
             {
                 SetSourceCallback d = new SetSourceCallback(Show_device_picture);
-                this.Invoke(d, new object[] { device });
+                this.devicePicture.Invoke(d, new object[] { device });
                 return;
             }
             try
@@ -170,7 +171,7 @@ namespace TALVALIO
             if (this.deviceChooser.InvokeRequired)
             {
                 SetListCallback d = new SetListCallback(Add_device_to_choose_list);
-                this.Invoke(d, new object[] { devices });
+                this.deviceChooser.Invoke(d, new object[] { devices });
                 return;
             }
 
