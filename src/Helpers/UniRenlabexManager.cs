@@ -23,25 +23,24 @@ namespace TALVALIO.Helpers
         /// <param name="message">Przesyłana wiadomość</param>
         public static byte[] SetDataInBuffer(string message)
         {
-            Encoding gbk = Encoding.GetEncoding(65001);
-            byte[] mGBKEncoding = gbk.GetBytes(message);
+            byte[] payload = Encoding.UTF8.GetBytes(message);
 
-            byte[] byteBuffer = new byte[mGBKEncoding.Length + 7];
+            byte[] byteBuffer = new byte[payload.Length + 7];
 
             byteBuffer[0] = 31;
             byteBuffer[1] = 1;
             byteBuffer[2] = 1;
-            byteBuffer[3] = (byte)mGBKEncoding.Length;
-            byteBuffer[4] = (byte)(mGBKEncoding.Length >> 8);
+            byteBuffer[3] = (byte)payload.Length;
+            byteBuffer[4] = (byte)(payload.Length >> 8);
 
-            for (int xi = 0; xi < mGBKEncoding.Length; xi++)
+            for (int i = 0; i < payload.Length; i++)
             {
-                byteBuffer[xi + 5] = mGBKEncoding[xi];
+                byteBuffer[i + 5] = payload[i];
             }
-            ushort crc = Calculate_modbus_crc_v2(byteBuffer, mGBKEncoding.Length + 5);
+            ushort crc = Calculate_modbus_crc_v2(byteBuffer, payload.Length + 5);
 
-            byteBuffer[mGBKEncoding.Length + 5] = (byte)(crc & 0xFF);
-            byteBuffer[mGBKEncoding.Length + 6] = (byte)(crc >> 8);
+            byteBuffer[payload.Length + 5] = (byte)(crc & 0xFF);
+            byteBuffer[payload.Length + 6] = (byte)(crc >> 8);
 
             return byteBuffer;
         }
@@ -189,7 +188,7 @@ namespace TALVALIO.Helpers
                         {
                             if (Calculate_modbus_crc_v2(rxByteBuffer, rxDataSize + 5) == rxDataCrc)
                             {
-                                strOut = System.Text.Encoding.GetEncoding(65001).GetString(rxBuffer, 0, rxDataSize);
+                                strOut = Encoding.UTF8.GetString(rxBuffer, 0, rxDataSize);
                             }
 
                             rxState = 0;
