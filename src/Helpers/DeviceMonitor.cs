@@ -25,7 +25,7 @@ namespace TALVALIO.Helpers
         private const int WM_DEVICECHANGE = 0x0219;
         private const int DBT_DEVICEARRIVAL = 0x8000;
         private const int DBT_DEVICEREMOVALCOMPLETE = 0x8004;
-        private const int DBT_DEVTYPVOLUME = 0x00000002;
+        private const int DBT_DEVTYP_VOLUME = 0x00000002;
 
         internal struct DEV_BROADCAST_DEVICEINTERFACE
         {
@@ -51,13 +51,12 @@ namespace TALVALIO.Helpers
             devIface.dbcc_reserved = 0;
             devIface.dbcc_classguid = InterfaceClassGuid;
 
-            IntPtr devIntPtr = System.IntPtr.Zero;
-            devIntPtr = Marshal.AllocHGlobal(Marshal.SizeOf(devIface));
+            IntPtr devIntPtr = Marshal.AllocHGlobal(Marshal.SizeOf(devIface));
             Marshal.StructureToPtr(devIface, devIntPtr, false);
 
-            // Reading Handle creates the window if needed. Flag 0 equals
-            // DEVICE_NOTIFY_WINDOW_HANDLE, so notices arrive as window messages.
-            RegisterDeviceNotification(Handle, devIntPtr, 0);
+            // Reading Handle creates the window if needed. With DEVICE_NOTIFY_WINDOW_HANDLE
+            // notices arrive as window messages.
+            RegisterDeviceNotification(Handle, devIntPtr, DEVICE_NOTIFY_WINDOW_HANDLE);
             Marshal.FreeHGlobal(devIntPtr);     // the filter is read during the call only
         }
 
