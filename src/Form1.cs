@@ -74,7 +74,7 @@ namespace TALVALIO
         {
             if (this.testBox.InvokeRequired)
             {
-                SetInfoCallback d = new SetInfoCallback(Show_device_info);
+                SetDeviceInfoCallback d = new SetDeviceInfoCallback(Show_device_info);
                 this.testBox.Invoke(d, new object[] { message, visible });
                 return;
             }
@@ -92,7 +92,7 @@ namespace TALVALIO
         {
             if (this.testBox.InvokeRequired)
             {
-                SetInfo2Callback d = new SetInfo2Callback(Show_firmware_info);
+                SetFirmwareInfoCallback d = new SetFirmwareInfoCallback(Show_firmware_info);
                 this.testBox.Invoke(d, new object[] { message, visible, alert });
                 return;
             }
@@ -115,7 +115,7 @@ namespace TALVALIO
             }
         }
 
-        public void Set_update_button_enabled(bool enabled, string bLabel)
+        public void Set_update_button_enabled(bool enabled, string buttonLabel)
         {
             // It tests and invokes through the log box, not the controls it changes: a hidden
             // control may have no handle yet, and under Mono the form itself reports no need to
@@ -123,7 +123,7 @@ namespace TALVALIO
             if (this.testBox.InvokeRequired)
             {
                 SetButtonConfigCallback d = new SetButtonConfigCallback(Set_update_button_enabled);
-                this.testBox.Invoke(d, new object[] { enabled, bLabel });
+                this.testBox.Invoke(d, new object[] { enabled, buttonLabel });
                 return;
             }
             try
@@ -140,7 +140,7 @@ namespace TALVALIO
                 {
                     updateButton.FlatAppearance.BorderColor = Color.LightGray;
                 }
-                updateButton.Text = bLabel;
+                updateButton.Text = buttonLabel;
             }
             catch (Exception)
             {
@@ -151,7 +151,7 @@ namespace TALVALIO
         {
             if (this.devicePicture.InvokeRequired)
             {
-                SetSourceCallback d = new SetSourceCallback(Show_device_picture);
+                SetPictureCallback d = new SetPictureCallback(Show_device_picture);
                 this.devicePicture.Invoke(d, new object[] { device });
                 return;
             }
@@ -272,10 +272,10 @@ namespace TALVALIO
         /// </summary>
         private delegate void SetButtonConfigCallback(bool enabled, string label);
         private delegate void SetEnabledCallback(bool e);
-        private delegate void SetInfo2Callback(string text, bool v, bool a);
-        private delegate void SetInfoCallback(string text, bool v);
+        private delegate void SetFirmwareInfoCallback(string text, bool visible, bool alert);
+        private delegate void SetDeviceInfoCallback(string text, bool visible);
         private delegate void SetListCallback(List<string> devs);
-        private delegate void SetSourceCallback(int src);
+        private delegate void SetPictureCallback(int device);
         private delegate void SetTextCallback(string text);
     }
 }
