@@ -21,7 +21,7 @@ namespace TALVALIO
             this.deviceInfoLabel = new System.Windows.Forms.Label();
             this.firmwareInfoLabel = new System.Windows.Forms.Label();
             this.updateButton = new System.Windows.Forms.Button();
-            this.testBox = new System.Windows.Forms.TextBox();
+            this.logBox = new System.Windows.Forms.TextBox();
             this.devicePicture = new System.Windows.Forms.PictureBox();
             this.label3 = new System.Windows.Forms.Label();
             this.pictureBox1 = new System.Windows.Forms.PictureBox();
@@ -92,21 +92,21 @@ namespace TALVALIO
             this.updateButton.UseVisualStyleBackColor = true;
             this.updateButton.Click += new System.EventHandler(this.updateButton_Click);
             // 
-            // testBox
+            // logBox
             // 
-            this.testBox.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
+            this.logBox.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
             | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
-            this.testBox.BackColor = System.Drawing.Color.White;
-            this.testBox.BorderStyle = System.Windows.Forms.BorderStyle.None;
-            this.testBox.ForeColor = System.Drawing.Color.DodgerBlue;
-            this.testBox.Location = new System.Drawing.Point(2, 2);
-            this.testBox.Multiline = true;
-            this.testBox.Name = "testBox";
-            this.testBox.ReadOnly = true;
-            this.testBox.ScrollBars = System.Windows.Forms.ScrollBars.Vertical;
-            this.testBox.Size = new System.Drawing.Size(337, 96);
-            this.testBox.TabIndex = 4;
+            this.logBox.BackColor = System.Drawing.Color.White;
+            this.logBox.BorderStyle = System.Windows.Forms.BorderStyle.None;
+            this.logBox.ForeColor = System.Drawing.Color.DodgerBlue;
+            this.logBox.Location = new System.Drawing.Point(2, 2);
+            this.logBox.Multiline = true;
+            this.logBox.Name = "logBox";
+            this.logBox.ReadOnly = true;
+            this.logBox.ScrollBars = System.Windows.Forms.ScrollBars.Vertical;
+            this.logBox.Size = new System.Drawing.Size(337, 96);
+            this.logBox.TabIndex = 4;
             // 
             // devicePicture
             // 
@@ -162,7 +162,7 @@ namespace TALVALIO
             // panel2
             // 
             this.panel2.BackColor = System.Drawing.Color.DodgerBlue;
-            this.panel2.Controls.Add(this.testBox);
+            this.panel2.Controls.Add(this.logBox);
             this.panel2.Location = new System.Drawing.Point(17, 93);
             this.panel2.Name = "panel2";
             this.panel2.Size = new System.Drawing.Size(341, 100);
@@ -278,7 +278,7 @@ namespace TALVALIO
         private System.Windows.Forms.Label deviceInfoLabel;
         private System.Windows.Forms.Label firmwareInfoLabel;
         private System.Windows.Forms.Button updateButton;
-        private System.Windows.Forms.TextBox testBox;
+        private System.Windows.Forms.TextBox logBox;
         private System.Windows.Forms.PictureBox devicePicture;
         private System.Windows.Forms.Label label3;
         private System.Windows.Forms.PictureBox pictureBox1;

@@ -55,15 +55,15 @@ namespace TALVALIO
         /// </summary>
         public void Print_message(string msg)
         {
-            if (this.testBox.InvokeRequired)
+            if (this.logBox.InvokeRequired)
             {
                 SetTextCallback d = new SetTextCallback(Print_message);
-                this.testBox.Invoke(d, new object[] { msg });
+                this.logBox.Invoke(d, new object[] { msg });
                 return;
             }
             try
             {
-                testBox.AppendText(msg);
+                logBox.AppendText(msg);
             }
             catch (Exception)
             {
@@ -72,10 +72,10 @@ namespace TALVALIO
 
         public void Show_device_info(string message, bool visible)
         {
-            if (this.testBox.InvokeRequired)
+            if (this.logBox.InvokeRequired)
             {
                 SetDeviceInfoCallback d = new SetDeviceInfoCallback(Show_device_info);
-                this.testBox.Invoke(d, new object[] { message, visible });
+                this.logBox.Invoke(d, new object[] { message, visible });
                 return;
             }
             try
@@ -90,10 +90,10 @@ namespace TALVALIO
 
         public void Show_firmware_info(string message, bool visible, bool alert)
         {
-            if (this.testBox.InvokeRequired)
+            if (this.logBox.InvokeRequired)
             {
                 SetFirmwareInfoCallback d = new SetFirmwareInfoCallback(Show_firmware_info);
-                this.testBox.Invoke(d, new object[] { message, visible, alert });
+                this.logBox.Invoke(d, new object[] { message, visible, alert });
                 return;
             }
             try
@@ -120,10 +120,10 @@ namespace TALVALIO
             // It tests and invokes through the log box, not the controls it changes: a hidden
             // control may have no handle yet, and under Mono the form itself reports no need to
             // invoke until it is shown, while the log box has its handle from Load on.
-            if (this.testBox.InvokeRequired)
+            if (this.logBox.InvokeRequired)
             {
                 SetButtonConfigCallback d = new SetButtonConfigCallback(Set_update_button_enabled);
-                this.testBox.Invoke(d, new object[] { enabled, buttonLabel });
+                this.logBox.Invoke(d, new object[] { enabled, buttonLabel });
                 return;
             }
             try

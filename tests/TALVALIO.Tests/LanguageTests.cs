@@ -43,7 +43,7 @@ namespace TALVALIO.Tests
                     Assert.Equal("Wybierz urządzenie do aktualizacji", Field<Label>(form, "deviceInfoLabel").Text);
                     Assert.Equal("Wykryto nową wersję oprogramowania dla tego urządzenia v1.3", firmwareInfo.Text);
                     Assert.Equal(0, devices.SelectedIndex);
-                    PumpUntil(() => Count(Field<TextBox>(form, "testBox").Text, "Searching done") == 2);
+                    PumpUntil(() => Count(Field<TextBox>(form, "logBox").Text, "Searching done") == 2);
                 }
                 finally
                 {

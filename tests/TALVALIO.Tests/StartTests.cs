@@ -19,7 +19,7 @@ namespace TALVALIO.Tests
             using (new SerialEventPump(() => new[] { form }))
             {
                 form.Show();
-                TextBox log = Field<TextBox>(form, "testBox");
+                TextBox log = Field<TextBox>(form, "logBox");
                 ComboBox devices = Field<ComboBox>(form, "deviceChooser");
                 Label deviceInfo = Field<Label>(form, "deviceInfoLabel");
                 PumpUntil(() => log.Text.Contains("Searching done"));
