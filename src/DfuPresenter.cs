@@ -576,8 +576,7 @@ namespace TALVALIO
 
         private string Read_app_language()
         {
-            string lang = Settings.Default.Language;
-            return lang;
+            return Settings.Default.Language;
         }
 
         private void Set_app_language(string lang)
@@ -746,7 +745,7 @@ namespace TALVALIO
 
                 deviceManager.Send_data_to_device(workingComName, app);
                 readedLines++;
-                float percentage = ((float)readedLines / (float)firmwareFileRecordsNumber) * 100;
+                float percentage = ((float)readedLines / firmwareFileRecordsNumber) * 100;
 
                 view.Show_firmware_info(Messages.Flashing + " ( " + percentage.ToString("F1") + "% )", true, false);
                 firmwareLabelMessageId = FLASHING;
@@ -821,11 +820,9 @@ namespace TALVALIO
 
         public UInt16 Get_crc()
         {
-            UInt16 tempData = 0;
             try
             {
-                tempData = Convert.ToUInt16(crc, 16);
-                return tempData;
+                return Convert.ToUInt16(crc, 16);
             }
             catch (Exception) { }
             return 0;

@@ -36,7 +36,6 @@ namespace TALVALIO.Helpers
 
                     HttpWebResponse response = (HttpWebResponse)webRequest.GetResponse();
                     Stream responseStream = response.GetResponseStream();
-                    Encoding encode = System.Text.Encoding.ASCII;
                     byte[] Buffer = new byte[512];
 
                     String strIn = "";
@@ -46,7 +45,7 @@ namespace TALVALIO.Helpers
                         count = responseStream.Read(Buffer, 0, 1);
                         if (count > 0)
                         {
-                            strIn += encode.GetString(Buffer, 0, count);
+                            strIn += Encoding.ASCII.GetString(Buffer, 0, count);
                         }
 
                     } while (count > 0);

@@ -180,12 +180,11 @@ namespace TALVALIO.Helpers
 
         public override string ToString()
         {
-            string value = "";
-            value = ConvertDeviceType(GetDeviceType());
+            string value = ConvertDeviceType(GetDeviceType());
             value += " (" + ConvertToVendorName(GetVendor()) + ")";
 
             int version = GetFirmwareVersion();
-            value += " v" + ((version >> 8)).ToString() + "." +( (version & 0xFF)).ToString();
+            value += " v" + (version >> 8).ToString() + "." + (version & 0xFF).ToString();
 
             value += " ["+Address+"]";
 

@@ -52,8 +52,7 @@ namespace TALVALIO.Helpers
 
             serialPort.DataReceived += delegate
             {
-                var lang = Properties.Settings.Default.Language;
-                SetLang(lang);
+                SetLang(Properties.Settings.Default.Language);
 
                 int num = serialPort.BytesToRead;
                 byte[] rxByteBuffer = new byte[num];
@@ -178,7 +177,7 @@ namespace TALVALIO.Helpers
                                     serialPort.Close();
                                 }
                             }
-                            catch (Exception ex)
+                            catch (Exception)
                             {
                             }
                         }
@@ -287,7 +286,7 @@ namespace TALVALIO.Helpers
                 serialPort.Write(dataToSend, 0, dataToSend.Length);
                 
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 SendDataFailed();
             }

@@ -88,7 +88,7 @@ namespace TALVALIO.Helpers
 
                 
             }
-            catch (Exception e)
+            catch (Exception)
             {
             }
             return fd;
