@@ -762,8 +762,8 @@ namespace TALVALIO
         {
             try
             {
-                int temp = ((fileFirmwareVersion >> 8) & 255) + ((fileFirmwareVersion << 8) & 65280);
-                byte[] app = UniRenlabexManager.SetDataInBuffer("&6001=5" + "&6005=" + temp.ToString("D4"));
+                int swappedVersion = ((fileFirmwareVersion >> 8) & 255) + ((fileFirmwareVersion << 8) & 65280);
+                byte[] app = UniRenlabexManager.SetDataInBuffer("&6001=5" + "&6005=" + swappedVersion.ToString("D4"));
                 deviceManager.Send_data_to_device(workingComName, app);
 
                 view.Print_message("Update success! (cSuccess)\r\nDevice switched to normal mode\r\n\r\n");

@@ -17,9 +17,9 @@ namespace TALVALIO.Entity
             detectedDevices = new List<RenlabexSerialPortDevice>();
             mWatcher = new RenlabexSerialPortWatcher();
 
-            mWatcher.NewDeviceFound += comName =>
+            mWatcher.NewDeviceFound += device =>
             {
-                detectedDevices.Add(comName);
+                detectedDevices.Add(device);
             };
 
             mWatcher.SearchStarted += () =>

@@ -12,10 +12,10 @@ namespace TALVALIO.Helpers
         private string firmwareFileName = "";
         private string baseAddress = "";
 
-        public RenlabexOnlineUpdateManager(string cfgFilePath)
+        public RenlabexOnlineUpdateManager(string configFileAddress)
         {
-            this.configFileAddress = cfgFilePath;
-            this.baseAddress = cfgFilePath.Substring(0, cfgFilePath.LastIndexOf('/'));
+            this.configFileAddress = configFileAddress;
+            this.baseAddress = configFileAddress.Substring(0, configFileAddress.LastIndexOf('/'));
         }
 
         public async Task<int> CheckConfigFileAsync (int manufacturerId, int deviceTypeId)
@@ -36,16 +36,16 @@ namespace TALVALIO.Helpers
 
                     HttpWebResponse response = (HttpWebResponse)webRequest.GetResponse();
                     Stream responseStream = response.GetResponseStream();
-                    byte[] Buffer = new byte[512];
+                    byte[] buffer = new byte[512];
 
                     String strIn = "";
                     int count = 0;
                     do
                     {
-                        count = responseStream.Read(Buffer, 0, 1);
+                        count = responseStream.Read(buffer, 0, 1);
                         if (count > 0)
                         {
-                            strIn += Encoding.ASCII.GetString(Buffer, 0, count);
+                            strIn += Encoding.ASCII.GetString(buffer, 0, count);
                         }
 
                     } while (count > 0);
@@ -76,9 +76,9 @@ namespace TALVALIO.Helpers
 
             return availableFirmwareVersion;
         }
-        public async Task<string> GetFirmwareFileFromWeb(string localFilePath)
+        public async Task<string> GetFirmwareFileFromWeb(string localDirectory)
         {
-            string fileLocalDir = "";
+            string localFilePath = "";
 
             string firmwareFileAddress = this.baseAddress + "/";
 
@@ -88,12 +88,12 @@ namespace TALVALIO.Helpers
                 {
                     await Task.Run(() =>
                     {
-                        if (!IsInsideFolder(localFilePath, localFilePath + firmwareFileName))
+                        if (!IsInsideFolder(localDirectory, localDirectory + firmwareFileName))
                         {
                             return;
                         }
 
-                        if (!File.Exists(localFilePath + firmwareFileName))
+                        if (!File.Exists(localDirectory + firmwareFileName))
                         {
                             WebClient client = new WebClient();
                             client.BaseAddress = firmwareFileAddress;
@@ -102,13 +102,13 @@ namespace TALVALIO.Helpers
 
                             if (fileContent.Length > 0)
                             {
-                                File.WriteAllBytes(localFilePath + firmwareFileName, fileContent);
-                                fileLocalDir = localFilePath + firmwareFileName;
+                                File.WriteAllBytes(localDirectory + firmwareFileName, fileContent);
+                                localFilePath = localDirectory + firmwareFileName;
                             }
                         }
                         else
                         {
-                            fileLocalDir = localFilePath + firmwareFileName;
+                            localFilePath = localDirectory + firmwareFileName;
                         }
                     });
                 }
@@ -117,7 +117,7 @@ namespace TALVALIO.Helpers
                 }
             }
 
-            return fileLocalDir;
+            return localFilePath;
         }
 
         private static bool IsInsideFolder(string folderPath, string filePath)

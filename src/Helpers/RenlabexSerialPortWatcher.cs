@@ -26,7 +26,7 @@ namespace TALVALIO.Helpers
 
         private readonly object mThreadLock = new object();
         // Events
-        public event Action<RenlabexSerialPortDevice> NewDeviceFound = comPort => { return; };
+        public event Action<RenlabexSerialPortDevice> NewDeviceFound = device => { return; };
         public event Action SearchStarted = () => { return; };
         public event Action SearchStopped = () => { return; };
         public event Action<string> DataReceived = data => { return; };
@@ -125,7 +125,7 @@ namespace TALVALIO.Helpers
 
         private void ExaminePorts(byte[] queryData)
         {
-            ulong mCnt = 0;
+            ulong ticks = 0;
             bool searchingPorts = true;
             SearchStarted();
 
@@ -159,7 +159,7 @@ namespace TALVALIO.Helpers
                             
                             portIndex++;
                             smDiscover = 1;
-                            mCnt = 0;
+                            ticks = 0;
                         }
                         else
                         {
@@ -167,7 +167,7 @@ namespace TALVALIO.Helpers
                         }
                         break;
                     case 1:
-                        if (mCnt >= 2)
+                        if (ticks >= 2)
                         {
                             smDiscover = 0;
                             try
@@ -185,7 +185,7 @@ namespace TALVALIO.Helpers
                 }
 
                 System.Threading.Thread.Sleep(100);
-                mCnt++;
+                ticks++;
             }
 
             SearchStopped();

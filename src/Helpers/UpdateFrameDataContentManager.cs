@@ -20,16 +20,16 @@ namespace TALVALIO.Helpers
 
         public int GetCommandStatus()
         {
-            int xCmd;
+            int commandStatus;
             try
             {
-                xCmd = Convert.ToInt32(command,16);
+                commandStatus = Convert.ToInt32(command,16);
             }
             catch (Exception)
             {
-                xCmd = -1;
+                commandStatus = -1;
             }
-            return xCmd;
+            return commandStatus;
         }
         public void SetCommandStatus(string cmd)
         {
@@ -37,16 +37,16 @@ namespace TALVALIO.Helpers
         }
         public uint GetAddress()
         {
-            uint xAdr;
+            uint addressValue;
             try
             {
-                xAdr = Convert.ToUInt32(address,16);
+                addressValue = Convert.ToUInt32(address,16);
             }
             catch (Exception)
             {
-                xAdr = 0;
+                addressValue = 0;
             }
-            return xAdr;
+            return addressValue;
         }
         public void SetAddress(string adr)
         {
@@ -64,16 +64,16 @@ namespace TALVALIO.Helpers
 
         public UInt16 GetCrc()
         {
-            UInt16 xCrc;
+            UInt16 crcValue;
             try
             {
-                xCrc = Convert.ToUInt16(crc,16);
+                crcValue = Convert.ToUInt16(crc,16);
             }
             catch (Exception)
             {
-                xCrc = 0;
+                crcValue = 0;
             }
-            return xCrc;
+            return crcValue;
         }
         public void SetCrc(string crc)
         {
